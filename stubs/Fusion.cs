@@ -19,7 +19,7 @@ namespace Fusion
 
         // The file's other settings, written back as they were read
         [JsonExtensionData]
-        IDictionary<string, JToken> _otherSettings;
+        IDictionary<string, JToken> OtherSettings { get; set; }
 
         // The project's config, read once and kept until UnloadGlobal
         public static NetworkProjectConfig Global
