@@ -81,7 +81,6 @@ namespace UnityEngine
 
     public class GUILayoutOption
     {
-        public float width;
     }
 
     public static class GUI
@@ -99,7 +98,7 @@ namespace UnityEngine
             return clicked;
         }
 
-        public static GUILayoutOption Width(float width) => new GUILayoutOption { width = width };
+        public static GUILayoutOption Width(float width) => new GUILayoutOption();
     }
 
     public struct Rect
