@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEditor;
 using Xunit;
@@ -24,9 +25,10 @@ static class Project
         }.Concat(pathsAndTexts).ToArray());
     }
 
-    // A new folder with these files (path, text, path, text...), imported
+    // A new folder with these files (path, text, path, text...), imported, with src/ loaded as the host loads it
     public static void Open(params string[] pathsAndTexts)
     {
+        Assembly.Load("CommunityModules");
         Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory("project").FullName);
         Directory.CreateDirectory("Assets");
         for (int i = 0; i < pathsAndTexts.Length; i += 2)
