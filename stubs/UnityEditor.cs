@@ -66,7 +66,8 @@ namespace UnityEditor
             return editor;
         }
 
-        // The default inspector: a control for each public field of the target
+        // The default inspector: a text field for each public string field of the target, the element
+        // count of each array
         public virtual void OnInspectorGUI()
         {
             foreach (FieldInfo field in target.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
@@ -84,10 +85,6 @@ namespace UnityEditor
                 else if (field.FieldType.IsArray)
                 {
                     EditorGUILayout.LabelField($"{field.Name}: {((Array)value)?.Length ?? 0} elements");
-                }
-                else if (typeof(Object).IsAssignableFrom(field.FieldType))
-                {
-                    field.SetValue(target, EditorGUILayout.ObjectField((Object)value, field.FieldType, false));
                 }
             }
         }
