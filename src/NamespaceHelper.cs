@@ -38,11 +38,15 @@ public class NamespaceHelperEditor : Editor
 
     /// <summary>
     /// The editor rescans whenever project assets change, so the lists follow files that are added,
-    /// moved or renamed elsewhere.
+    /// moved or renamed elsewhere, until it is destroyed.
     /// </summary>
     NamespaceHelperEditor()
     {
         EditorApplication.projectChanged += Setup;
+    }
+    void OnDestroy()
+    {
+        EditorApplication.projectChanged -= Setup;
     }
     void Setup()
     {
@@ -161,7 +165,13 @@ public class NamespaceHelperEditor : Editor
             EditorGUILayout.Space(6);
             EditorGUILayout.BeginHorizontal();
         
+            EditorGUI.BeginChangeCheck();
             so.ASMDEFAsset = EditorGUILayout.ObjectField(so.ASMDEFAsset, typeof(AssemblyDefinitionAsset), false) as AssemblyDefinitionAsset;
+            if (EditorGUI.EndChangeCheck())
+            {
+                // Marked dirty, as the auto-assignment is, so a reference set by hand is saved too
+                EditorUtility.SetDirty(so);
+            }
             // Both groups opened above are closed before returning so the layout calls stay
             // paired. The Scripts section is not drawn until an asmdef is assigned.
             if (so.ASMDEFAsset == null)

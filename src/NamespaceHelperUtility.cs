@@ -400,8 +400,13 @@ public static class NamespaceHelperUtility
         Directory.CreateDirectory(folder);
         string timeStamp = System.DateTime.Now.ToString("yyyyMMdd-HHmmss");
         // The copy is named after the file plus the local time to the second, for example
-        // "Player.cs._yyyyMMdd-HHmmss.txt".
+        // "Player.cs._yyyyMMdd-HHmmss.txt", and a number when that name is already taken in that
+        // second (a file of the same name elsewhere), "Player.cs._yyyyMMdd-HHmmss_2.txt".
         string backupPath = Path.Combine(folder, Path.GetFileName(sourcePath) + "._" + timeStamp + ".txt");
+        for (int n = 2; File.Exists(backupPath); n++)
+        {
+            backupPath = Path.Combine(folder, Path.GetFileName(sourcePath) + "._" + timeStamp + "_" + n + ".txt");
+        }
         File.Copy(sourcePath, backupPath, overwrite: true);
     }
     

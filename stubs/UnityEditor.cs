@@ -53,7 +53,7 @@ namespace UnityEditor
         Error
     }
 
-    public class Editor
+    public class Editor : ScriptableObject
     {
         public Object target;
 
@@ -180,7 +180,8 @@ namespace UnityEditor
             Loaded[asset.guid] = asset;
         }
 
-        // The object's type name and its public string, number and bool fields
+        // The object's type name, its public string, number and bool fields, and the GUID of each
+        // asset that it references
         internal static void WriteAsset(Object asset, string path)
         {
             JObject fields = new JObject();
@@ -189,6 +190,10 @@ namespace UnityEditor
                 if (field.FieldType == typeof(string) || field.FieldType.IsPrimitive)
                 {
                     fields[field.Name] = new JValue(field.GetValue(asset));
+                }
+                else if (typeof(Object).IsAssignableFrom(field.FieldType))
+                {
+                    fields[field.Name] = ((Object)field.GetValue(asset))?.guid;
                 }
             }
             File.WriteAllText(path, new JObject { ["type"] = asset.GetType().FullName, ["fields"] = fields }.ToString());
@@ -203,7 +208,14 @@ namespace UnityEditor
             foreach (JProperty saved in ((JObject)root["fields"]).Properties())
             {
                 FieldInfo field = type.GetField(saved.Name);
-                field?.SetValue(asset, saved.Value.ToObject(field.FieldType));
+                if (field != null && typeof(Object).IsAssignableFrom(field.FieldType))
+                {
+                    field.SetValue(asset, LoadAssetAtPath<Object>(GUIDToAssetPath((string)saved.Value)));
+                }
+                else
+                {
+                    field?.SetValue(asset, saved.Value.ToObject(field.FieldType));
+                }
             }
             return asset;
         }

@@ -2,6 +2,7 @@
 // Debug writes to the console; GUILayout.Button prints what it draws and takes the host's click
 // (see EditorHost).
 using System;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -9,6 +10,12 @@ namespace UnityEngine
     {
         // The GUID of the asset it was loaded from or saved to, null otherwise
         internal string guid;
+
+        // Calls the object's OnDestroy, as Unity does when it destroys an object
+        public static void DestroyImmediate(Object obj)
+        {
+            obj.GetType().GetMethod("OnDestroy", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(obj, null);
+        }
     }
 
     public class ScriptableObject : Object

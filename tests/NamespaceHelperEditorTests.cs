@@ -1,6 +1,8 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEditor;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 public class NamespaceHelperEditorTests
@@ -8,9 +10,10 @@ public class NamespaceHelperEditorTests
     Editor _editor;
     string _output;
 
-    // The helper asset in this folder, and its inspector drawn once
+    // The helper asset in this folder, and its inspector drawn once; the last one is destroyed, as the host does
     void Inspect(string folder)
     {
+        if (_editor != null) Object.DestroyImmediate(_editor);
         NamespaceHelper helper = new NamespaceHelper();
         AssetDatabase.CreateAsset(helper, folder + "/NamespaceHelper.asset");
         _editor = Editor.CreateEditor(helper);
@@ -52,6 +55,9 @@ public class NamespaceHelperEditorTests
         AssetDatabase.Refresh();
         Draw();
         Assert.Contains("ObjectField MonoScript: Assets/Game/Boss.cs", _output);
+
+        Inspect("Assets/Game");
+        Assert.Single(Regex.Matches(Project.Output(AssetDatabase.Refresh), "Scan Project"));
     }
 
     [Fact]
