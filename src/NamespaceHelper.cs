@@ -284,8 +284,7 @@ public class NamespaceHelperEditor : Editor
             
         for (int i = 0; i < guids.Length; i++)
         {
-            string path     = AssetDatabase.GUIDToAssetPath(guids[i]);
-            paths[i] = path;
+            paths[i] = AssetDatabase.GUIDToAssetPath(guids[i]);
         }
 
         return paths;
